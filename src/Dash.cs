@@ -1,0 +1,85 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.InputSystem;
+
+/// <summary>
+/// Player 1 dash on left Shift: moves along transform.forward for dashDuration seconds, then blocks
+/// a new dash until dashCooldown has passed since it started.
+/// </summary>
+public class Dash : MonoBehaviour
+{
+    [Header("Settings")]
+    public float dashSpeed = 25f;    // ความเร็วขณะ Dash
+    public float dashDuration = 0.3f; // ระยะเวลาที่ Dash
+    public float dashCooldown = 1f;   // ระยะเวลาคูลดาวน์
+
+    private Rigidbody rb;
+    private Animator anim;
+
+    // Flags
+    private bool isDashing;
+    private float nextDashTime;
+
+    void Start()
+    {
+        rb = GetComponent<Rigidbody>();
+        anim = GetComponent<Animator>();
+
+        // ⚠️ สำคัญ: ปิด Root Motion เพราะเราใช้ Rigidbody คุม
+        if (anim != null)
+        {
+            anim.applyRootMotion = false;
+        }
+    }
+
+    [System.Obsolete]
+    void Update()
+    {
+        // ตรวจสอบการกด Shift ซ้าย
+        bool dashInputP1 = Keyboard.current != null && Keyboard.current.leftShiftKey.wasPressedThisFrame;
+
+        // เช็คเงื่อนไข: กดปุ่ม + คูลดาวเสร็จ + ไม่ได้ Dash อยู่
+        if (dashInputP1 && Time.time >= nextDashTime && !isDashing)
+        {
+            StartCoroutine(PerformDash());
+        }
+    }
+
+    [System.Obsolete]
+    IEnumerator PerformDash()
+    {
+        isDashing = true;
+        // Cooldown counts from the dash start, so with defaults the next dash is allowed 1s after
+        // pressing, 0.7s after the 0.3s dash ends.
+        nextDashTime = Time.time + dashCooldown;
+
+        // เล่น Animation
+        if (anim != null) anim.SetTrigger("Dash");
+
+        // เริ่ม Dash
+        float timer = 0f;
+
+        // Loop runs once per frame; the total distance is about dashSpeed * dashDuration, e.g. 25
+        // * 0.3 = 7.5 units, give or take a frame.
+        while (timer < dashDuration)
+        {
+            // คำนวณการขยับ: เดินหน้าไปทางที่ตัวละครหันหน้า (transform.forward)
+            Vector3 dashStep = transform.forward * dashSpeed * Time.deltaTime;
+
+            // บังคับแรง Y = 0 (กันตกพื้น หรือลอยขึ้นไปบนฟ้า)
+            Vector3 finalPos = rb.position + new Vector3(dashStep.x, 0, dashStep.z);
+
+            // MovePosition is called from a frame-rate coroutine, not FixedUpdate, so several
+            // calls can land between physics steps.
+            rb.MovePosition(finalPos);
+
+            timer += Time.deltaTime;
+            yield return null; // รอ Frame ถัดไป
+        }
+
+        // Cleared only when the loop finishes; until then Update refuses a new dash even after the
+        // cooldown.
+        isDashing = false;
+        Debug.Log("เสร็จ Dash!");
+    }
+}
