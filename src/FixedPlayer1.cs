@@ -75,7 +75,7 @@ public class FixedPlayer1 : MonoBehaviour
         // ดึงค่าจาก 2 ปุ่ม
         float horaxis = 0f;
         // horaxis is -moveSpeed, 0 or +moveSpeed; pressing A and D together cancels to 0.
-        if (Keyboard.current != null)
+        if (Keyboard.current != null && !isLaunched)
         {
             // คำนวณ: ขวา(D) - ซ้าย(A) 
             horaxis = (Keyboard.current.dKey.isPressed ? 1f : 0f) - (Keyboard.current.aKey.isPressed ? 1f : 0f);

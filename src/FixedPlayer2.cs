@@ -63,7 +63,7 @@ public class FixedPlayer2 : MonoBehaviour
         // ดึงค่าจาก 2 ปุ่ม
         float horaxis = 0f;
         // horaxis is -moveSpeed, 0 or +moveSpeed; both arrows together give 0.
-        if (Keyboard.current != null)
+        if (Keyboard.current != null && !isLaunched)
         {
             // คำนวณ: ขวา(→) - ซ้าย(←) 
             horaxis = (Keyboard.current.rightArrowKey.isPressed ? 1f : 0f) - (Keyboard.current.leftArrowKey.isPressed ? 1f : 0f);
