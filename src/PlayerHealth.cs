@@ -33,8 +33,8 @@ public class PlayerHealth : MonoBehaviour
     Animator anim;
     Rigidbody rb;
     /// <summary>
-    /// Nothing in this class sets this to true; it only clears it on landing, so air freeze and air
-    /// stun depend on another script raising it.
+    /// Raised in Update when the ground check finds no ground and cleared on landing; air freeze and
+    /// air stun depend on it.
     /// </summary>
     public bool isAirborne = false;
     public bool isFrozenInAir = false;
@@ -61,7 +61,12 @@ public class PlayerHealth : MonoBehaviour
         }
 
         // เช็คว่าลงพื้นแล้วหรือยัง (ต้องเช็คก่อน Freeze Logic)
-        if (isAirborne && IsGrounded())
+        bool grounded = IsGrounded();
+        if (!grounded)
+        {
+            isAirborne = true;
+        }
+        else if (isAirborne)
         {
             isAirborne = false;
             isFrozenInAir = false;
@@ -210,9 +215,11 @@ public class PlayerHealth : MonoBehaviour
     void Die()
     {
         Debug.Log($"{gameObject.name} ตายแล้ว!");
-        // Assumes both components exist on this object; either missing throws before the other is
-        // disabled.
-        GetComponent<FixedPlayer1>().enabled = false; // ปิดการเดิน
+        // Assumes the movement script (FixedPlayer1 or FixedPlayer2) and PlayerCombat exist on this
+        // object; either missing throws before the other is disabled.
+        MonoBehaviour movement = GetComponent<FixedPlayer1>();
+        if (movement == null) movement = GetComponent<FixedPlayer2>();
+        movement.enabled = false; // ปิดการเดิน
         GetComponent<PlayerCombat>().enabled = false; // ปิดการสู้
     }
 

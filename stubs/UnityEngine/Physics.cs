@@ -123,7 +123,7 @@ namespace UnityEngine
                     {
                         Bounds s = c.bounds;
                         bool above = b.min.x < s.max.x && b.max.x > s.min.x && b.min.z < s.max.z && b.max.z > s.min.z;
-                        if (above && b.min.y >= s.max.y && b.min.y + drop < s.max.y)
+                        if (above && b.min.y >= s.max.y - 0.001f && b.min.y + drop < s.max.y)
                         {
                             drop = s.max.y - b.min.y;
                             rb.velocity = new Vector3(rb.velocity.x, 0, rb.velocity.z);
