@@ -53,9 +53,9 @@ public class PlayerHitBox : MonoBehaviour
 
     public void Attack(int num, PlayerHealth other)
     {
-        // Reads HP from a PlayerStat component on the hit object and takes the whole value with no
-        // block, stun or invincibility checks.
-        other.GetComponent<PlayerStat>().HP -= num;
+        // Takes the whole value from the hit player's PlayerStat in GameManager, matched by roster,
+        // with no block, stun or invincibility checks.
+        GameManager.instance.playerStat.Find(p => p.playerRoster == other.playerRoster).HP -= num;
     }
 
 
