@@ -24,8 +24,7 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(GameObject target) => target.kept = true;
 
         /// <summary>The first component of type T on an active object.</summary>
-        public static T FindAnyObjectByType<T>() where T : Object =>
-            GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().FirstOrDefault();
+        public static T FindAnyObjectByType<T>() where T : Object => GameObject.Active<T>().FirstOrDefault();
     }
 
     public class GameObject : Object
@@ -45,6 +44,9 @@ namespace UnityEngine
             transform = AddComponent<Transform>();
             all.Add(this);
         }
+
+        /// <summary>The components of type T on active objects, in the order the objects were made.</summary>
+        internal static List<T> Active<T>() => all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToList();
 
         internal bool activeInHierarchy => !destroyed && activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 

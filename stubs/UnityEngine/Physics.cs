@@ -66,14 +66,11 @@ namespace UnityEngine
         static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         internal static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-        static List<Collider> Colliders() =>
-            GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Collider>().ToList();
-
         /// <summary>True when the ray enters a collider between 0 and maxDistance; a box the ray starts inside is not hit.</summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance)
         {
             Vector3 d = direction.normalized;
-            foreach (Collider c in Colliders())
+            foreach (Collider c in GameObject.Active<Collider>())
             {
                 Bounds b = c.bounds;
                 float near = float.NegativeInfinity, far = float.PositiveInfinity;
@@ -101,14 +98,14 @@ namespace UnityEngine
         public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask)
         {
             Bounds box = new Bounds(center, halfExtents * 2);
-            return Colliders().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && c.bounds.Overlaps(box)).ToArray();
+            return GameObject.Active<Collider>().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && c.bounds.Overlaps(box)).ToArray();
         }
 
         /// <summary>One step: gravity, motion, landing on static colliders, then OnTriggerEnter for new overlaps.</summary>
         internal static void Step()
         {
-            List<Collider> colliders = Colliders();
-            foreach (Rigidbody rb in GameObject.all.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Rigidbody>()).Where(rb => rb != null))
+            List<Collider> colliders = GameObject.Active<Collider>();
+            foreach (Rigidbody rb in GameObject.Active<Rigidbody>())
             {
                 if (rb.useGravity) rb.velocity += gravity * Time.deltaTime;
                 Vector3 next = rb.position + rb.velocity * Time.deltaTime;
