@@ -266,8 +266,9 @@ public class PlayerCombat : MonoBehaviour
     {
         currentComboIndex = 0;
         // Clears the attack flag early, which can let blocking start before the animation's end
-        // time.
+        // time; the animator is told too, since Update's end check no longer runs for this attack.
         isAttacking = false; // รีเซ็ต isAttacking ด้วย
+        if (anim != null) anim.SetBool("IsAttacking", false);
     }
 
     // ตรวจสอบว่า Animator มี Parameter ที่ต้องการหรือเปล่า

@@ -34,6 +34,18 @@ public class CombatTests : Match
     }
 
     [Fact]
+    public void AComboResetBeforeTheClipEndsLeavesTheAnimatorAttackingNoLonger()
+    {
+        // The second move's reset window (0.2 s) is shorter than the first move's clip (0.4 s).
+        Stat(P1).groundCombos[1].timeToReset = 0.2f;
+        Run("1 j", "60");
+        var animatorValues = (System.Collections.Generic.Dictionary<string, object>)typeof(Animator)
+            .GetField("values", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(P1.GetComponent<Animator>());
+        Assert.False(P1.GetComponent<PlayerCombat>().isAttacking);
+        Assert.Equal(false, animatorValues["IsAttacking"]);
+    }
+
+    [Fact]
     public void BlockFromTheFrontCutsDamageWithoutHitstunAndStopsAttacks()
     {
         // P1 air-attacks P2, who holds K; P2's own J is refused while it blocks.
