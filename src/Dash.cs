@@ -59,8 +59,8 @@ public class Dash : MonoBehaviour
         // เริ่ม Dash
         float timer = 0f;
 
-        // Loop runs once per frame; the total distance is about dashSpeed * dashDuration, e.g. 25
-        // * 0.3 = 7.5 units, give or take a frame.
+        // Loop runs once per physics step; the total distance is about dashSpeed * dashDuration,
+        // e.g. 25 * 0.3 = 7.5 units, give or take a step.
         while (timer < dashDuration)
         {
             // คำนวณการขยับ: เดินหน้าไปทางที่ตัวละครหันหน้า (transform.forward)
@@ -69,12 +69,10 @@ public class Dash : MonoBehaviour
             // บังคับแรง Y = 0 (กันตกพื้น หรือลอยขึ้นไปบนฟ้า)
             Vector3 finalPos = rb.position + new Vector3(dashStep.x, 0, dashStep.z);
 
-            // MovePosition is called from a frame-rate coroutine, not FixedUpdate, so several
-            // calls can land between physics steps.
             rb.MovePosition(finalPos);
 
             timer += Time.deltaTime;
-            yield return null; // รอ Frame ถัดไป
+            yield return new WaitForFixedUpdate(); // รอ FixedUpdate ถัดไป
         }
 
         // Cleared only when the loop finishes; until then Update refuses a new dash even after the

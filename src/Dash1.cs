@@ -68,7 +68,7 @@ public class Dash1 : MonoBehaviour
             rb.MovePosition(finalPos);
 
             timer += Time.deltaTime;
-            yield return null; // รอ Frame ถัดไป
+            yield return new WaitForFixedUpdate(); // รอ FixedUpdate ถัดไป
         }
 
         isDashing = false;

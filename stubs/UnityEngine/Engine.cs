@@ -73,6 +73,9 @@ namespace UnityEngine
         public static float time => frameCount / 60f;
     }
 
+    /// <summary>Resumes a coroutine after the next physics step; here each frame has one, so after a frame.</summary>
+    public class WaitForFixedUpdate { }
+
     public static class Debug
     {
         public static void Log(object message) => Console.Error.WriteLine(message);
