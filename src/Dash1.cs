@@ -35,9 +35,9 @@ public class Dash1 : MonoBehaviour
     void Update()
     {
         // ตรวจสอบการกด Shift ขวา
-        bool dashInputP1 = Keyboard.current != null && Keyboard.current.rightShiftKey.wasPressedThisFrame;
+        bool dashInputP2 = Keyboard.current != null && Keyboard.current.rightShiftKey.wasPressedThisFrame;
         // เช็คเงื่อนไข: กดปุ่ม + คูลดาวเสร็จ + ไม่ได้ Dash อยู่
-        if (dashInputP1 && Time.time >= nextDashTime && !isDashing)
+        if (dashInputP2 && Time.time >= nextDashTime && !isDashing)
         {
             StartCoroutine(PerformDash());
         }
