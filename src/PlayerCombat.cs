@@ -350,19 +350,19 @@ public class PlayerCombat : MonoBehaviour
 
             // 3. เช็คมุม ว่าศัตรูอยู่ทางหน้าเราไหม
             Vector3 dirToTarget = (target.transform.position - transform.position).normalized;
-            // This holds an angle in degrees, not a dot product; 0 means straight ahead.
-            float dot = Vector3.Angle(transform.forward, dirToTarget);
+            // Angle in degrees; 0 means straight ahead.
+            float angle = Vector3.Angle(transform.forward, dirToTarget);
 
             // Uses transform positions, so a collider whose pivot lies beside or behind the
             // attacker is skipped even if the box overlaps it.
-            if (dot > 90f) // ถ้ามุมเกิน 90 องศา แสดงว่าอยู่หลังเราหรือด้านข้าง
+            if (angle > 90f) // ถ้ามุมเกิน 90 องศา แสดงว่าอยู่หลังเราหรือด้านข้าง
             {
-                Debug.Log($"Target {target.name} is behind (angle: {dot}°), skipped");
+                Debug.Log($"Target {target.name} is behind (angle: {angle}°), skipped");
                 continue;
             }
 
             // ดีบัก: แสดงสถานะของเป้าหมาย
-            Debug.Log($"Hit detected on: {target.name} (angle: {dot}°)");
+            Debug.Log($"Hit detected on: {target.name} (angle: {angle}°)");
 
             // 4. ค้นหาสคริปต์ PlayerHealth ของตัวที่โดนตี
             PlayerHealth targetHealth = target.GetComponent<PlayerHealth>();
