@@ -99,9 +99,8 @@ public class FixedPlayer1 : MonoBehaviour
         if (anim != null)
         {
             // ใช้ค่า Abs เพื่อให้ Speed เป็นบวกเสมอ
-            float Absolute = Mathf.Abs(horaxis);
             // The Speed parameter gets moveSpeed (10 by default), not 1, while walking.
-            anim.SetFloat("Speed", Absolute);
+            anim.SetFloat("Speed", Mathf.Abs(horaxis));
         }
 
 

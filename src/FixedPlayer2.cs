@@ -86,9 +86,8 @@ public class FixedPlayer2 : MonoBehaviour
         if (anim != null)
         {
             // ใช้ค่า Abs เพื่อให้ Speed เป็นบวกเสมอ
-            float Absolute = Mathf.Abs(horaxis);
             // Speed parameter receives moveSpeed (10 by default) while walking.
-            anim.SetFloat("Speed", Absolute);
+            anim.SetFloat("Speed", Mathf.Abs(horaxis));
         }
 
 
