@@ -51,11 +51,11 @@ public class PlayerHitBox : MonoBehaviour
         duration = time;
     }
 
-    public void Attack(int num, PlayerHealth other)
+    public void Attack(int damage, PlayerHealth other)
     {
         // Takes the whole value from the hit player's PlayerStat in GameManager, matched by roster,
         // with no block, stun or invincibility checks.
-        GameManager.instance.playerStat.Find(p => p.playerRoster == other.playerRoster).HP -= num;
+        GameManager.instance.playerStat.Find(p => p.playerRoster == other.playerRoster).HP -= damage;
     }
 
 
